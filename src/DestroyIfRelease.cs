@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DestroyIfRelease : MonoBehaviour
+{
+    void Awake()
+    {
+        if (!SuperTiles.IsDebug) {
+            Destroy(gameObject);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class RemoveAdsAnimationWrapper : MonoBehaviour
+{
+    public GameObject RegularWrapper;
+    public GameObject IpadWrapper;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        var aspectRation = (float) Screen.width / (float) Screen.height;
+        bool renderIPad = aspectRation > 0.7f;
+
+        RegularWrapper.SetActive(!renderIPad);
+        IpadWrapper.SetActive(renderIPad);
+    }
+}
