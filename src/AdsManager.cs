@@ -236,6 +236,11 @@ public class AdsManager : MonoBehaviour
         Invoke("CreateBanner",this.secondsToRetry);
     }
 
+    private void CreateBanner()
+    {
+        MoPubAndroid.CreateBanner(_config.BannerId, MoPubBase.AdPosition.BottomCenter);
+    }
+
     #endregion
 
     #region Interstitial

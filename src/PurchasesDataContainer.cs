@@ -108,8 +108,8 @@ public class PurchasesDataContainer : MonoBehaviour
         }
     }
 
-    public void UpdateLocalPurchases() {
-        StartCoroutine(API.GetPurchasesList(
+    public Coroutine UpdateLocalPurchases() {
+        return StartCoroutine(API.GetPurchasesList(
             Data.Timestamp, 
             (PurchaseListData data) => {
                 if (data.result != null) {

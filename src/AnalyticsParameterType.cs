@@ -1,0 +1,7 @@
+public enum AnalyticsParameterType
+{
+    Bool,
+    Int,
+    Float,
+    String
+}

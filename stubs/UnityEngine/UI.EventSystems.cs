@@ -1,0 +1,30 @@
+// Stand-in for part of the Unity engine: UnityEngine.EventSystems (pointer event data and handler interfaces).
+// Written from the game's callers. The stand-in's frame driver sends pointer events (Engine.PointerDown/Up/Click).
+namespace UnityEngine.EventSystems
+{
+	public interface IEventSystemHandler { }
+	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+
+	public abstract class UIBehaviour : MonoBehaviour { }
+
+	public class EventSystem : UIBehaviour
+	{
+		public static EventSystem current { get; set; }
+	}
+
+	public class BaseEventData
+	{
+		public BaseEventData(EventSystem eventSystem) { }
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+		public Vector2 position;
+		public int pointerId;
+		public InputButton button;
+	}
+}
