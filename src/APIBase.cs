@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -74,8 +73,52 @@ public class APIBase
         public bool keepOnNetworkFailure;
     }
 
-    static readonly List<QueuedRequest> _queue = new List<QueuedRequest>();
-    static bool _sendingQueue;
+    /// <summary>
+    /// Sends the queued requests in order. Kept across scenes, so that leaving a scene does not stop the queue.
+    /// </summary>
+    class RequestQueue : MonoBehaviour
+    {
+        static RequestQueue _instance;
+
+        public readonly List<QueuedRequest> requests = new List<QueuedRequest>();
+        public bool sending;
+
+        public static RequestQueue Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    var obj = new GameObject("APIRequestQueue");
+                    DontDestroyOnLoad(obj);
+                    _instance = obj.AddComponent<RequestQueue>();
+                }
+
+                return _instance;
+            }
+        }
+
+        public IEnumerator Send()
+        {
+            sending = true;
+
+            while (requests.Count > 0)
+            {
+                var item = requests[0];
+                bool networkFailure = false;
+
+                yield return BaseWWW<bool>(item.url, item.form, item.headers, item.query, item.useToken, item.keepOnNetworkFailure, null, (e) => { networkFailure = e.statusCode == 0; });
+
+                // Kept first, to be sent again with the next request
+                if (networkFailure && item.keepOnNetworkFailure)
+                    break;
+
+                requests.Remove(item);
+            }
+
+            sending = false;
+        }
+    }
 
     /// <summary>
     /// Adds a request to the queue and sends the queue in order, one request after another.
@@ -83,7 +126,8 @@ public class APIBase
     /// </summary>
     protected static IEnumerator BaseWWWEnqueue(string url, APIRequestForm form, Dictionary<string, string> headers, Dictionary<string, List<string>> query, bool useToken, bool keepOnNetworkFailure)
     {
-        _queue.Add(new QueuedRequest()
+        var queue = RequestQueue.Instance;
+        var item = new QueuedRequest()
         {
             url = url,
             form = form,
@@ -91,32 +135,19 @@ public class APIBase
             query = query,
             useToken = useToken,
             keepOnNetworkFailure = keepOnNetworkFailure
-        });
+        };
 
-        // The pass already running sends it after those before it
-        if (_sendingQueue)
-            yield break;
+        queue.requests.Add(item);
 
-        _sendingQueue = true;
-        try
+        if (!queue.sending)
         {
-            while (_queue.Count > 0)
-            {
-                var item = _queue[0];
-                bool networkFailure = false;
-
-                yield return BaseWWW<bool>(item.url, item.form, item.headers, item.query, item.useToken, item.keepOnNetworkFailure, null, (e) => { networkFailure = e.statusCode == 0; });
-
-                if (networkFailure && item.keepOnNetworkFailure)
-                    break;
-
-                _queue.Remove(item);
-            }
+            queue.sending = true;
+            queue.StartCoroutine(queue.Send());
         }
-        finally
-        {
-            _sendingQueue = false;
-        }
+
+        // Wait until this request is sent, or kept for the next time
+        while (queue != null && queue.sending && queue.requests.Contains(item))
+            yield return null;
     }
 
     /// <summary>

@@ -29,7 +29,6 @@ public class KitsController : MonoBehaviour
 
 			KitCard card = Instantiate(cardPrefab, cardsParent);
 			card.kit = kit;
-			card.gameObject.SetActive(true);
 		}
 	}
 }

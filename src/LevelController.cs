@@ -21,8 +21,8 @@ public class LevelController : MonoBehaviour
 	// Every pad is pressed at its perfect time
 	public bool autoPlay;
 
-	[SerializeField]
-	private bool calibrating;
+	// The calibration scene's flag: no coins, no special, no score
+	public bool calibrationMode;
 
 	public Action onPause;
 	public Action onResume;
@@ -37,7 +37,7 @@ public class LevelController : MonoBehaviour
 
 	public LevelData Level { get; private set; }
 	public bool IsPaused { get; private set; }
-	public bool IsCalibrating { get { return calibrating; } }
+	public bool IsCalibrating { get { return calibrationMode; } }
 	public bool IsInputLocked { get { return IsPaused || Level == null || isOver; } }
 
 	public int Score { get; private set; }
@@ -130,12 +130,12 @@ public class LevelController : MonoBehaviour
 	private IEnumerator LoadLevel()
 	{
 		kit = MainManager.Instance.GameKit;
-		LevelData level = kit.LoadLevelData(!calibrating);
+		LevelData level = kit.LoadLevelData(!calibrationMode);
 
 		yield return kit.LoadMusicAsync(Kit.MusicLayer.Back, clip => backMusic.clip = clip);
 		yield return kit.LoadMusicAsync(Kit.MusicLayer.Front, clip => frontMusic.clip = clip);
 
-		if (calibrating)
+		if (calibrationMode)
 			Analytics.GameCalibrate();
 		else
 			Analytics.KitStart(kit);
@@ -160,7 +160,7 @@ public class LevelController : MonoBehaviour
 	{
 		isOver = true;
 
-		if (!calibrating)
+		if (!calibrationMode)
 		{
 			float perfectRatio = padsCount == 0 ? 0 : (float)Perfects / padsCount;
 			int stars = Mathf.RoundToInt(Mathf.Lerp(0, 5, perfectRatio));
@@ -235,7 +235,7 @@ public class LevelController : MonoBehaviour
 		if (pad.style == Pad.Style.Coin)
 		{
 			Coins++;
-			CoinsController.Instance.AddCoins(1, true);
+			CoinsController.Instance.AddCoins(1, false);
 			AudioManager.Instance.PlayEffect(AudioManager.COIN);
 			return;
 		}
@@ -253,7 +253,7 @@ public class LevelController : MonoBehaviour
 			frontMusic.volume = 1;
 			ShowPressEffect(pad);
 
-			if (!calibrating)
+			if (!calibrationMode)
 				SpecialManager.Instance.Increment(precision.satisfaction * specialIncrement);
 		}
 

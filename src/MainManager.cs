@@ -43,9 +43,4 @@ public class MainManager : MonoBehaviour
         Instance = this;
         DontDestroyOnLoad(gameObject);
     }
-
-    void OnDestroy()
-    {
-        if (Instance == this) Instance = null;
-    }
 }

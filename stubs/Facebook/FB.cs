@@ -13,7 +13,6 @@ namespace Facebook.Unity
         public static AccessToken CurrentAccessToken { get; internal set; }
 
         public string TokenString { get; internal set; }
-        public string UserId { get; internal set; }
     }
 
     public interface ILoginResult
@@ -37,12 +36,10 @@ namespace Facebook.Unity
         public static bool CancelNextLogin;
 
         public static bool IsInitialized { get; private set; }
-        public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
-        public static void Init(Action onInitComplete = null)
+        public static void Init()
         {
             IsInitialized = true;
-            onInitComplete?.Invoke();
         }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
@@ -52,8 +49,7 @@ namespace Facebook.Unity
 
             if (!cancelled && _deviceAccount == null)
             {
-                string id = Guid.NewGuid().ToString("N");
-                _deviceAccount = new AccessToken() { TokenString = "fb-token-" + id, UserId = "fb-user-" + id };
+                _deviceAccount = new AccessToken() { TokenString = "fb-token-" + Guid.NewGuid().ToString("N") };
             }
 
             Engine.NextFrame(() =>

@@ -114,7 +114,7 @@ namespace PadsServer
 		{
 			lock (gate)
 			{
-				var data = JsonNode.Parse(json).AsObject();
+				var data = JsonNode.Parse(json, null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }).AsObject();
 				kits[(int)data["id"]] = new StoredKit { data = data, changedAt = Stamp() };
 			}
 		}

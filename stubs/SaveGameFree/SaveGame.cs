@@ -69,7 +69,7 @@ namespace BayatGames.SaveGameFree.Serializers
 		{
 			if (info.Kind != JsonTypeInfoKind.Object) return;
 			for (int i = info.Properties.Count - 1; i >= 0; i--)
-				if (!(info.Properties[i].AttributeProvider is FieldInfo f) || f.IsNotSerialized) info.Properties.RemoveAt(i);
+				if (!(info.Properties[i].AttributeProvider is FieldInfo f) || f.IsDefined(typeof(NonSerializedAttribute))) info.Properties.RemoveAt(i);
 		}
 
 		public string Serialize<T>(T obj) { return JsonSerializer.Serialize(obj, options); }

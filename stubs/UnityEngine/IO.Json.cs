@@ -45,7 +45,7 @@ namespace UnityEngine
 		{
 			if (t == null || t == typeof(object) || t == typeof(ValueType)) return Enumerable.Empty<FieldInfo>();
 			var own = t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-				.Where(f => !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType));
+				.Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType));
 			return Fields(t.BaseType).Concat(own);
 		}
 
