@@ -101,7 +101,6 @@ namespace UnityEngine
 		public static void TrackIO(Task task) { lock (io) io.Add(task); }
 
 		public static void SendFocus(bool focus) { Broadcast("OnApplicationFocus", focus); }
-		public static void SendPause(bool pause) { Broadcast("OnApplicationPause", pause); }
 		public static void Quit() { Broadcast("OnApplicationQuit"); }
 		public static void PressKey(KeyCode key) { pendingKeys.Add(key); }
 
@@ -143,8 +142,8 @@ namespace UnityEngine
 
 			foreach (var inv in invokes.Where(v => v.at <= Time.time).ToList())
 			{
-				if (inv.repeat >= 0) inv.at += Mathf.Max(inv.repeat, FrameTime); else invokes.Remove(inv);
-				if (inv.owner == null) { invokes.Remove(inv); continue; }
+				invokes.Remove(inv);
+				if (inv.owner == null) continue;
 				var m = FindMethod(inv.owner.GetType(), inv.method);
 				if (m == null) Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
 				else Run(() => m.Invoke(inv.owner, null));
@@ -271,12 +270,12 @@ namespace UnityEngine
 		{
 			public MonoBehaviour owner;
 			public string method;
-			public float at, repeat;
+			public float at;
 		}
 
-		internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
+		internal static void Invoke(MonoBehaviour owner, string method, float time)
 		{
-			invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time, repeat = repeat });
+			invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time });
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
@@ -287,16 +286,11 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { owner = owner, routine = routine };
+			var co = new Coroutine { owner = owner };
 			co.stack.Push(routine);
 			coroutines.Add(co);
 			Advance(co);
 			return co;
-		}
-
-		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
-		{
-			foreach (var co in coroutines.Where(c => c.owner == owner && which(c))) co.done = true;
 		}
 
 		static void Advance(Coroutine co)
@@ -349,7 +343,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
 		{
-			var go = new GameObject(source.name) { active = source.active, tag = source.tag, layer = source.layer, asset = true };
+			var go = new GameObject(source.name) { active = source.active, asset = true };
 			map[source] = go;
 			map[source.transform] = go.transform;
 			foreach (var c in source.components.Skip(1))
@@ -408,11 +402,7 @@ namespace UnityEngine
 	{
 		public static float time { get; internal set; }
 		public static int frameCount { get; internal set; }
-		public static float timeScale = 1f;
-		public static float deltaTime { get { return Engine.FrameTime * timeScale; } }
-		public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-		public static float unscaledTime { get { return time; } }
-		public static float realtimeSinceStartup { get { return time; } }
+		public static float deltaTime { get { return Engine.FrameTime; } }
 	}
 
 
@@ -421,8 +411,6 @@ namespace UnityEngine
 		public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "pads-data");
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
-		public static string version { get { return "1.0"; } }
 		/// <summary>Stand-in's own: the URLs the game opened.</summary>
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL " + url); }
@@ -432,7 +420,6 @@ namespace UnityEngine
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }

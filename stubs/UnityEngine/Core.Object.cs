@@ -17,7 +17,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
 		public override int GetHashCode() { return id; }
@@ -32,7 +31,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return o != null; }
 
 		public static void Destroy(Object obj, float t = 0) { if (obj != null) Engine.ScheduleDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { if (obj != null) Engine.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -64,8 +62,6 @@ namespace UnityEngine
 		internal bool active = true;
 		internal bool keepOnLoad;
 		internal bool asset; // stand-in's own: a prefab (asset) is not part of the scene
-		public string tag = "Untagged";
-		public int layer;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
@@ -138,7 +134,6 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Transform transform { get { return gameObject.transform; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public override string name { get { return gameObject != null ? gameObject.name : base.name; } set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
 		internal bool awoken, started;
 
@@ -175,23 +170,13 @@ namespace UnityEngine
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
-		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-
-		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
+		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time); }
 		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Any(i => i.owner == this && i.method == methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
-		internal IEnumerator routine;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal float resumeAt;
@@ -213,31 +198,9 @@ namespace UnityEngine
 		public bool MoveNext() { return keepWaiting; }
 		public void Reset() { }
 	}
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+	public abstract class AsyncOperation : YieldInstruction
 	{
-		readonly float until;
-		public WaitForSecondsRealtime(float time) { until = Time.unscaledTime + time; }
-		public override bool keepWaiting { get { return Time.unscaledTime < until; } }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-	public class AsyncOperation : YieldInstruction
-	{
-		internal bool finished;
-		public virtual bool isDone { get { return finished; } }
+		public abstract bool isDone { get; }
 		public virtual float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
-		public event Action<AsyncOperation> completed;
-		internal void Complete() { finished = true; completed?.Invoke(this); }
 	}
 }

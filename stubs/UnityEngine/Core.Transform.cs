@@ -18,23 +18,6 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-		public void SetSiblingIndex(int index)
-		{
-			if (parentTransform == null) return;
-			var list = parentTransform.children;
-			list.Remove(this);
-			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-		}
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-		public Transform Find(string n)
-		{
-			foreach (var c in children) if (c.name == n) return c;
-			return null;
-		}
-
 		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
@@ -76,15 +59,11 @@ namespace UnityEngine
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value.x, value.y, value.z); } }
-		public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
-		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 	}
 
 	public sealed class RectTransform : Transform
 	{
 		public Vector2 sizeDelta;
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
 		public Vector2 anchoredPosition

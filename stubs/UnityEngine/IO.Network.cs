@@ -16,7 +16,6 @@ namespace UnityEngine.Networking
 	{
 		public UnityWebRequest webRequest { get; internal set; }
 		public override bool isDone { get { return webRequest.isDone; } }
-		public override float progress { get { return isDone ? 1 : 0; } }
 	}
 
 	public class UnityWebRequest : IDisposable
