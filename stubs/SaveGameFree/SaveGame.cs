@@ -14,7 +14,7 @@ using UnityEngine;
 
 namespace BayatGames.SaveGameFree
 {
-	public enum SaveGamePath { PersistentDataPath, DataPath }
+	public enum SaveGamePath { PersistentDataPath }
 
 	public static class SaveGame
 	{
@@ -25,7 +25,7 @@ namespace BayatGames.SaveGameFree
 		public static void Save<T>(string identifier, T obj, bool encode, string password, ISaveGameSerializer serializer,
 			ISaveGameEncoder encoder, Encoding encoding, SaveGamePath savePath)
 		{
-			string path = FilePath(identifier, savePath), text = serializer.Serialize(obj);
+			string path = FilePath(identifier), text = serializer.Serialize(obj);
 			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllText(path, encode ? encoder.Encode(text, password) : text, encoding);
 		}
@@ -34,15 +34,15 @@ namespace BayatGames.SaveGameFree
 		public static T Load<T>(string identifier, T defaultValue, bool encode, string password, ISaveGameSerializer serializer,
 			ISaveGameEncoder encoder, Encoding encoding, SaveGamePath savePath)
 		{
-			string path = FilePath(identifier, savePath);
+			string path = FilePath(identifier);
 			if (!File.Exists(path)) return defaultValue;
 			string text = File.ReadAllText(path, encoding);
 			return serializer.Deserialize<T>(encode ? encoder.Decode(text, password) : text);
 		}
 
-		static string FilePath(string identifier, SaveGamePath savePath)
+		static string FilePath(string identifier)
 		{
-			return Path.Combine(savePath == SaveGamePath.DataPath ? AppContext.BaseDirectory : Application.persistentDataPath, identifier);
+			return Path.Combine(Application.persistentDataPath, identifier);
 		}
 	}
 }

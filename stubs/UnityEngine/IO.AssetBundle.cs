@@ -12,8 +12,6 @@ namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { bytes = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] data) { bytes = data; }
 
 		public byte[] bytes { get; }
@@ -80,7 +78,6 @@ namespace UnityEngine
 			return asset;
 		}
 		public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object { return new AssetBundleRequest { asset = LoadAsset<T>(name) }; }
-		public AssetBundleRequest LoadAssetAsync(string name, Type type) { return new AssetBundleRequest { asset = LoadAsset(name, type) }; }
 
 		public void Unload(bool unloadAllLoadedObjects) { loaded.Remove(this); }
 		public static void UnloadAllAssetBundles(bool unloadAllObjects) { loaded.Clear(); }

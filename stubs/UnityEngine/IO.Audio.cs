@@ -12,11 +12,6 @@ namespace UnityEngine
 		public int frequency { get; private set; }
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0; } }
 
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
-		}
-
 		// Stand-in's own: a clip from file bytes; sample frames, channels and rate read from a WAV header when there is one.
 		internal static AudioClip FromBytes(string name, byte[] b)
 		{
@@ -48,7 +43,6 @@ namespace UnityEngine
 
 		public AudioClip clip;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public float volume = 1;
 		public float pitch = 1;
@@ -57,9 +51,7 @@ namespace UnityEngine
 
 		public void Play() { playing = clip != null; }
 		public void Pause() { playing = false; }
-		public void UnPause() { Play(); }
 		public void Stop() { playing = false; time = 0; }
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1) { } // fire and forget: nothing to keep without a sound device
 
 		void Awake() { if (playOnAwake && clip != null) Play(); }
 

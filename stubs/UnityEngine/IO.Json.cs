@@ -28,10 +28,6 @@ namespace UnityEngine
 		{
 			return string.IsNullOrEmpty(json) ? null : Read(JsonNode.Parse(json), type, null);
 		}
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			Read(JsonNode.Parse(json), objectToOverwrite.GetType(), objectToOverwrite);
-		}
 
 		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 		static Type ElementType(Type t) { return t.IsArray ? t.GetElementType() : t.GenericTypeArguments[0]; }

@@ -20,8 +20,6 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequest : IDisposable
 	{
-		public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
-
 		static readonly HttpClient client = new HttpClient();
 		readonly Dictionary<string, string> headers = new Dictionary<string, string>();
 		volatile bool done;
@@ -32,10 +30,7 @@ namespace UnityEngine.Networking
 		public DownloadHandler downloadHandler;
 		public long responseCode { get; private set; }
 		public string error { get; private set; }
-		public Result result { get; private set; }
 		public bool isDone { get { return done; } }
-		public bool isNetworkError { get { return result == Result.ConnectionError; } }
-		public bool isHttpError { get { return result == Result.ProtocolError; } }
 
 		public UnityWebRequest(string url, string method = "GET") { this.url = url; this.method = method; }
 		public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
@@ -43,16 +38,6 @@ namespace UnityEngine.Networking
 
 		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null); }
 		public static UnityWebRequest Post(string uri, WWWForm formData) { return Post(uri, formData.data, formData.headers["Content-Type"]); }
-		public static UnityWebRequest Post(string uri, Dictionary<string, string> formFields)
-		{
-			var form = new WWWForm();
-			foreach (var f in formFields) form.AddField(f.Key, f.Value);
-			return Post(uri, form);
-		}
-		public static UnityWebRequest Post(string uri, string postData, string contentType = "application/x-www-form-urlencoded")
-		{
-			return Post(uri, Encoding.UTF8.GetBytes(postData ?? ""), contentType);
-		}
 		static UnityWebRequest Post(string uri, byte[] body, string contentType)
 		{
 			return new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), new UploadHandlerRaw(body) { contentType = contentType });
@@ -62,13 +47,11 @@ namespace UnityEngine.Networking
 		{
 			return new UnityWebRequest(uri, "PUT", new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
 		}
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? ""); }
 
 		public void SetRequestHeader(string name, string value) { headers[name] = value; }
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
-			result = Result.InProgress;
 			Engine.TrackIO(Task.Run(Send));
 			return new UnityWebRequestAsyncOperation { webRequest = this };
 		}
@@ -92,13 +75,11 @@ namespace UnityEngine.Networking
 				using var res = await client.SendAsync(msg);
 				responseCode = (long)res.StatusCode;
 				downloadHandler?.Receive(await res.Content.ReadAsByteArrayAsync());
-				if (responseCode >= 400) { error = "HTTP/1.1 " + responseCode + " " + res.ReasonPhrase; result = Result.ProtocolError; }
-				else result = Result.Success;
+				if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + res.ReasonPhrase;
 			}
 			catch (Exception e)
 			{
 				error = e.Message;
-				result = Result.ConnectionError;
 			}
 			done = true;
 		}
@@ -134,19 +115,6 @@ namespace UnityEngine.Networking
 
 	public class DownloadHandlerBuffer : DownloadHandler { }
 
-	// Writes the answer's body to a file when it arrives.
-	public class DownloadHandlerFile : DownloadHandler
-	{
-		readonly string path;
-		public DownloadHandlerFile(string path) { this.path = path; }
-		internal override void Receive(byte[] bytes)
-		{
-			base.Receive(bytes);
-			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
-			File.WriteAllBytes(path, bytes);
-		}
-	}
-
 	public class DownloadHandlerTexture : DownloadHandler
 	{
 		Texture2D decoded;
@@ -157,7 +125,6 @@ namespace UnityEngine.Networking
 	public static class UnityWebRequestTexture
 	{
 		public static UnityWebRequest GetTexture(string uri) { return new UnityWebRequest(uri, "GET", new DownloadHandlerTexture(), null); }
-		public static UnityWebRequest GetTexture(string uri, bool nonReadable) { return GetTexture(uri); }
 	}
 }
 
@@ -168,7 +135,6 @@ namespace UnityEngine
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
 
 		// the fields url-encoded
 		public byte[] data { get { return Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)))); } }
@@ -180,7 +146,6 @@ namespace UnityEngine
 	{
 		readonly UnityWebRequest request;
 		readonly byte[] fileBytes;
-		readonly string fileError;
 
 		public string url { get; }
 
@@ -190,18 +155,15 @@ namespace UnityEngine
 			bool file = url.StartsWith("file://") || !url.Contains("://");
 			if (!file) { request = UnityWebRequest.Get(url); request.SendWebRequest(); return; }
 			try { fileBytes = File.ReadAllBytes(url.StartsWith("file://") ? url.Substring(7) : url); }
-			catch (Exception e) { fileError = e.Message; }
+			catch (Exception) { }
 		}
 
 		public bool isDone { get { return request == null || request.isDone; } }
 		public override bool keepWaiting { get { return !isDone; } }
-		public string error { get { return request == null ? fileError : request.error; } }
 		public byte[] bytes { get { return request == null ? fileBytes : request.downloadHandler.data; } }
-		public string text { get { return bytes == null ? null : Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { return Texture2D.Decode(bytes); } }
 
 		public AudioClip GetAudioClip() { return AudioClip.FromBytes(Path.GetFileNameWithoutExtension(url), bytes); }
-		public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(); }
 		public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(); }
 
 		public void Dispose() { }

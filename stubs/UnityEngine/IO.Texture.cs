@@ -7,7 +7,7 @@ using StbImageWriteSharp;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { RGBA32 = 4 }
 
 	public class Texture : Object
 	{
@@ -19,12 +19,9 @@ namespace UnityEngine
 	{
 		Color[] pixels;
 
-		public TextureFormat format { get; }
-
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
 		{
-			format = textureFormat;
 			Resize(width, height);
 		}
 
@@ -34,7 +31,6 @@ namespace UnityEngine
 		{
 			return pixels[Math.Clamp(y, 0, height - 1) * width + Math.Clamp(x, 0, width - 1)];
 		}
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
 		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, pixels.Length); }
 		public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
@@ -83,11 +79,10 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : null };
+			return new Sprite { texture = texture, name = texture != null ? texture.name : null };
 		}
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
@@ -17,20 +16,16 @@ namespace UnityEngine.UI
 	{
 		public string text = "";
 		public Font font;
-		public int fontSize = 14;
 	}
 
 	public class Image : MaskableGraphic
 	{
 		public Sprite sprite;
-		[SerializeField] float fill = 1;
-		public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
 	}
 
 	public class Selectable : UIBehaviour
 	{
 		public bool interactable = true;
-		public bool IsInteractable() { return interactable; }
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -82,7 +77,6 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour
 	{
 		public RectTransform content, viewport;
-		public Vector2 velocity;
 		public UnityEvent<Vector2> onValueChanged { get; set; } = new UnityEvent<Vector2>();
 		Vector2 normalized = new Vector2(0, 1);
 
@@ -101,13 +95,10 @@ namespace UnityEngine.UI
 				onValueChanged.Invoke(value);
 			}
 		}
-		public float horizontalNormalizedPosition { get { return normalized.x; } set { normalizedPosition = new Vector2(value, normalized.y); } }
 		public float verticalNormalizedPosition { get { return normalized.y; } set { normalizedPosition = new Vector2(normalized.x, value); } }
 	}
 
 	public abstract class LayoutGroup : UIBehaviour { }
-	public class HorizontalLayoutGroup : LayoutGroup { }
-	public class VerticalLayoutGroup : LayoutGroup { }
 	public class ContentSizeFitter : UIBehaviour { }
 	public class CanvasScaler : UIBehaviour { public Vector2 referenceResolution = new Vector2(800, 600); }
 

@@ -9,10 +9,7 @@ namespace UnityEngine.EventSystems
 
 	public abstract class UIBehaviour : MonoBehaviour { }
 
-	public class EventSystem : UIBehaviour
-	{
-		public static EventSystem current { get; set; }
-	}
+	public class EventSystem : UIBehaviour { }
 
 	public class BaseEventData
 	{
@@ -21,10 +18,6 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-		public Vector2 position;
-		public int pointerId;
-		public InputButton button;
 	}
 }

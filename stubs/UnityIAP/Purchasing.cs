@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
+	public enum ProductType { Subscription }
 
 	public class ProductDefinition
 	{

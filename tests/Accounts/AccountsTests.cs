@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -12,37 +11,19 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>Accounts: register, picture, email and Facebook login, logout, the server calls, preferences.</summary>
-	public class AccountsTests : GameTest
+	public class AccountsTests : ScreenTest
 	{
-		AlertManager alerts;
 		readonly string email = Guid.NewGuid().ToString("N") + "@pads.test";
 
 		public AccountsTests()
 		{
-			var app = new GameObject("App", typeof(UserPreferences), typeof(MainManager), typeof(KitsDataContainer), typeof(KitsManager));
-			app.GetComponent<KitsDataContainer>().PathIdentifier = "kits";
-			new GameObject("Login", typeof(LoginManager));
-			alerts = Wire(new GameObject("Alerts").AddComponent<AlertManager>());
-			alerts.preparedAlerts = new[] { new GameObject("registration-success") };
-			alerts.preparedAlerts[0].SetActive(false);
-			alerts.alert.SetActive(false);
-			Engine.Step();
-		}
-
-		static T Wire<T>(T c) where T : Component
-		{
-			foreach (var f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => f.GetValue(c) == null))
-			{
-				var child = new GameObject(f.Name);
-				child.transform.SetParent(c.transform);
-				if (f.FieldType == typeof(GameObject)) f.SetValue(c, child);
-				else if (typeof(Component).IsAssignableFrom(f.FieldType)) f.SetValue(c, child.AddComponent(f.FieldType));
-			}
-			return c;
+			App();
+			Alerts.preparedAlerts = new[] { new GameObject("registration-success") };
+			Alerts.preparedAlerts[0].SetActive(false);
 		}
 
 		static string Tr(string key) { return LanguageManager.GetTranslatedText(key); }
-		string Title { get { return alerts.alert.activeSelf ? alerts.titleLabel.text : null; } }
+		string Title { get { return Alerts.alert.activeSelf ? Alerts.titleLabel.text : null; } }
 
 		static void Run(IEnumerator routine)
 		{
@@ -66,13 +47,13 @@ namespace Tests
 		{
 			bool? ok = null;
 			LoginManager.Instance.RequestEmailLogin(email, password, r => ok = r, retry);
-			Engine.RunUntil(() => ok != null || alerts.alert.activeSelf, 10);
+			Engine.RunUntil(() => ok != null || Alerts.alert.activeSelf, 10);
 			return ok == true;
 		}
 
 		RegisterController RegisterScreen(string picturePath)
 		{
-			var screen = Wire(new GameObject("Register").AddComponent<RegisterController>());
+			var screen = Scene<RegisterController>();
 			screen.nameInput.text = "Ana";
 			screen.emailInput.text = email;
 			screen.passwordInput.text = "secret";
@@ -97,7 +78,7 @@ namespace Tests
 			var screen = RegisterScreen(PictureFile(64, 48));
 			screen.Register();
 			Assert.False(screen.registerButton.interactable);
-			Assert.True(Engine.RunUntil(() => alerts.preparedAlerts[0].activeSelf, 10));
+			Assert.True(Engine.RunUntil(() => Alerts.preparedAlerts[0].activeSelf, 10));
 
 			APIBase.saveAppToken(Call<EmailLoginResult>((r, e) => API.LoginWithEmail(email, "secret", r, e)).id);
 			var user = Call<UserData>((r, e) => API.GetUserData(r, e));
@@ -159,7 +140,7 @@ namespace Tests
 			Assert.Equal(Tr("app_settings_alert_login_title"), Title);
 			Assert.Equal(LoginManager.State.LoggedOut, LoginManager.Instance.LoginState);
 
-			alerts.ButtonClick(true);
+			Alerts.ButtonClick(true);
 			Assert.True(Engine.RunUntil(() => LoginManager.Instance.IsLoggedInWithFacebook, 10));
 		}
 
@@ -174,7 +155,7 @@ namespace Tests
 
 			LoginManager.Instance.AskForLogout();
 			Assert.Equal(Tr("app_settings_alert_logout_title"), Title);
-			alerts.ButtonClick(true);
+			Alerts.ButtonClick(true);
 
 			Assert.True(loggedOut);
 			Assert.Equal(LoginManager.State.LoggedOut, LoginManager.Instance.LoginState);
@@ -235,7 +216,7 @@ namespace Tests
 			Assert.True(Engine.RunUntil(() => Title != null, 10));
 			Assert.Equal(Tr("app_register_user_exists"), Title);
 			Assert.False(screen.emailInput.interactable);
-			alerts.ButtonClick(false);
+			Alerts.ButtonClick(false);
 			Assert.True(screen.emailInput.interactable && screen.registerButton.interactable);
 		}
 
@@ -250,10 +231,10 @@ namespace Tests
 			LoginManager.Instance.RequestEmailLogin(email, "wrong", r => ok = r);
 			Assert.True(Engine.RunUntil(() => Title != null, 10));
 			Assert.Equal(Tr("app_settings_alert_login_title"), Title);
-			alerts.ButtonClick(true);
+			Alerts.ButtonClick(true);
 			Assert.Null(Title);
 			Assert.True(Engine.RunUntil(() => Title != null, 10));
-			alerts.ButtonClick(false);
+			Alerts.ButtonClick(false);
 			Assert.False(ok);
 			Assert.False(LoginManager.Instance.IsLoggedIn);
 		}
