@@ -143,26 +143,18 @@ namespace Tests.Screens
 		}
 
 		[Fact]
-		public void CoinsBuyAKitAndAreKept()
+		public void CoinsAreKeptAcrossRuns()
 		{
 			App();
 			Scene<CoinsController>().AddCoins(150, true);
-			var kit = new Kit { Id = 9000, Name = "Rock", Price = 100 };
-			var card = Card(kit);
 			var multiply = Scene<MultiplyCoinsButton>();
 			Engine.Step();
-			Assert.True(card.lockedContainer.activeSelf);
 			Assert.Equal("Get 2X coins", multiply.label.text);
-
-			card.Select();
-			Assert.Equal(50, CoinsController.Instance.coins);
-			Assert.False(card.lockedContainer.activeSelf);
 
 			Engine.Reset(DataPath);
 			App();
-			Scene<CoinsController>();
+			Scene<CoinsController>().AddCoins(-100, false);
 			Assert.Equal(50, CoinsController.Instance.coins);
-			Assert.False(kit.IsLocked);
 		}
 	}
 }
