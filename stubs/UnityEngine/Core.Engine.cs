@@ -101,6 +101,7 @@ namespace UnityEngine
 		public static void TrackIO(Task task) { lock (io) io.Add(task); }
 
 		public static void SendFocus(bool focus) { Broadcast("OnApplicationFocus", focus); }
+		public static void SendPause(bool pause) { Broadcast("OnApplicationPause", pause); }
 		public static void Quit() { Broadcast("OnApplicationQuit"); }
 		public static void PressKey(KeyCode key) { pendingKeys.Add(key); }
 

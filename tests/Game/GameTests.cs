@@ -130,6 +130,11 @@ namespace Tests
 			Assert.Equal(time + 0.5f, s.Level.MusicTime, 2);
 			Assert.True(pad.transform.localPosition.y < y);
 			Assert.True(s.Bar.Progress < progress);
+
+			Engine.SendPause(true); // the app sent to the background
+			Assert.True(s.Level.IsPaused && !s.Level.backMusic.isPlaying);
+			Engine.SendPause(false);
+			Assert.True(!s.Level.IsPaused && s.Level.backMusic.isPlaying);
 		}
 
 		[Fact] // job 20
