@@ -102,6 +102,13 @@ public class KitCard : MonoBehaviour
                 priceContainer.SetActive(true);
             }
 		}
+
+		KitCardKing king = GetComponentInChildren<KitCardKing>(true);
+		if (king != null)
+		{
+			king.kit = kit;
+			king.UpdateContainers();
+		}
 	}
 
     private void SetColor(Color color)

@@ -391,6 +391,15 @@ public class RankController : MonoBehaviour
       kit.BestPerfectRatio = Mathf.Max(kit.BestPerfectRatio, data.userScore.score.hits);
     }
 
+    if (onRequestRanking == null && source == Source.World)
+    {
+      Kit kit = MainManager.Instance.CurrentKit;
+      if (empty)
+        kit.RemoveKing();
+      else
+        kit.SetKing(data.highScores[0].user.name, data.highScores[0].user.imageUrl, data.highScores[0].score);
+    }
+
     if (!WantsScrollAnimation)
     {
       ScrollToPlayerPosition(false);

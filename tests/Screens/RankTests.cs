@@ -141,21 +141,29 @@ namespace Tests.Screens
 		}
 
 		[Fact]
-		public void KitKingShowsTheKingOrTheNoKingView()
+		public void WorldRankingCrownsTheKingOnTheKitCard()
 		{
+			const int kitId = 7003;
+			PutKit(kitId);
+			Player("Ana", kitId, 3, 1234);
+			Player("Bo", kitId, 3, 900);
 			App();
-			var kit = new Kit { Id = 9300 };
-			kit.SetKing("Ana", "https://pads.example/ana.jpg", 1234);
-			var picture = new Texture2D(2, 2);
-			WebImageCache.Instance.CacheTexture(picture, kit.KingImageUrl);
-			var king = Scene<KitCardKing>(k => k.kit = kit);
-			var none = Scene<KitCardKing>(k => k.kit = new Kit { Id = 9301 });
+			Login(Guid.NewGuid() + "@mail.example");
+			MainManager.Instance.Difficulty = GameDifficulty.Hard;
+			var rank = Ranking(kitId);
+			Assert.True(Engine.RunUntil(() => rank.rowsParent.childCount > 0));
+			var card = Card(MainManager.Instance.CurrentKit);
+			var king = Scene<KitCardKing>();
+			king.transform.SetParent(card.transform);
 			Engine.Step(2);
 			Assert.True(king.kingContainer.activeSelf && !king.noKingContainer.activeSelf);
 			Assert.Equal("Ana", king.nameLabel.text);
 			Assert.Equal("1234 POINTS", king.scoreLabel.text);
-			Assert.Same(picture, king.profileImage.GetComponent<Image>().sprite.texture);
-			Assert.True(none.noKingContainer.activeSelf && !none.kingContainer.activeSelf);
+
+			rank.normalToggle.isOn = true;
+			Assert.True(Engine.RunUntil(() => rank.globalRankEmpty.activeSelf));
+			card.UpdateContent();
+			Assert.True(king.noKingContainer.activeSelf && !king.kingContainer.activeSelf);
 		}
 	}
 }
