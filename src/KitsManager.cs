@@ -35,6 +35,7 @@ public class KitsManager : MonoBehaviour
 	{
 		KitsDataContainer.Instance.ClearData();
 		KitsDataContainer.Instance.Save();
+		PurchasesDataContainer.Instance.ClearData();
 	}
 
 	#region Refresh

@@ -11,7 +11,6 @@ namespace Tests
 		void Kits()
 		{
 			App();
-			Scene<PurchasesDataContainer>().PathIdentifier = "purchases";
 			Scene<CoinsController>();
 			Engine.Step();
 		}
@@ -84,8 +83,10 @@ namespace Tests
 		}
 
 		[Fact]
-		public void KitBoughtOnServerShowsUnlocked()
+		public void KitBoughtOnServerShowsUnlockedForItsAccountOnly()
 		{
+			Server.AddAccount("Other", "kits-other@example.com", "secret");
+			Server.AddPurchase("kits-other@example.com", 3);
 			Kits();
 			Login("kits-buyer@example.com");
 			Server.AddPurchase("kits-buyer@example.com", 2);
@@ -94,6 +95,14 @@ namespace Tests
 			Assert.True(Of(cards, 3).lockedContainer.activeSelf);
 			Assert.True(PurchasesDataContainer.Instance.HasPurchasedKit(2));
 			Assert.NotEqual("0", PurchasesDataContainer.Instance.Data.Timestamp);
+
+			LoginManager.Instance.Logout();
+			bool? done = null;
+			LoginManager.Instance.RequestEmailLogin("kits-other@example.com", "secret", ok => done = ok);
+			Assert.True(Engine.RunUntil(() => done == true));
+			cards = Screen();
+			Assert.True(Of(cards, 2).lockedContainer.activeSelf);
+			Assert.False(Of(cards, 3).lockedContainer.activeSelf);
 		}
 
 		[Fact]

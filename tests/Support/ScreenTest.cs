@@ -18,6 +18,7 @@ namespace Tests
 			Scene<MainManager>();
 			Scene<KitsManager>();
 			Scene<KitsDataContainer>().PathIdentifier = "kits";
+			Scene<PurchasesDataContainer>().PathIdentifier = "purchases";
 			Scene<LoginManager>();
 			Scene<AudioManager>();
 			Alerts = Scene<AlertManager>();
