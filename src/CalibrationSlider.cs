@@ -92,7 +92,7 @@ public class CalibrationSlider : MonoBehaviour
         this.delay = delay;
         UpdateSlider();
 
-        UserPreferences.SetFloat("calibration", delay);
+        UserPreferences.SetFloat("calibration", this.delay);
         Debug.Log("Delay = " + delay);
 
         LevelController.Instance.RecalculateMusicDelay();

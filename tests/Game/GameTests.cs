@@ -157,6 +157,10 @@ namespace Tests
 			Assert.Equal(0.295f, s.Calibration.delay, 3);
 			Assert.Equal(s.Calibration.delay, UserPreferences.GetFloat("calibration"));
 			Assert.Equal(-s.Calibration.delay, s.Level.MusicTime - s.Level.backMusic.time, 4);
+
+			s.Calibration.SetDelay(0.55f);
+			Assert.Equal(0.4f, UserPreferences.GetFloat("calibration"));
+			Assert.Equal(-0.4f, s.Level.MusicTime - s.Level.backMusic.time, 4);
 		}
 
 		[Fact] // job 21
