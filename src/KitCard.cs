@@ -144,7 +144,7 @@ public class KitCard : MonoBehaviour
 
 	public void Select()
 	{
-        if (kit.IsLocked)
+        if (kit.IsLocked && !IAPManager.Instance.IsSubscribed)
         {
 			AskToPurchaseKit();
 			return;

@@ -125,14 +125,6 @@ namespace Tests
 			Assert.False(card.kit.IsLocked || card.lockedContainer.activeSelf);
 		}
 
-		LoadingController Overlay()
-		{
-			var prefab = Engine.Prefab("loading");
-			prefab.AddComponent<Animator>();
-			Scene<LoadingCanvasController>(null, prefab);
-			return Scene<LoadingController>(l => l.loadingPrefab = prefab);
-		}
-
 		[Fact]
 		public void SelectingDownloadsUnderTheOverlayThenLoadsGame()
 		{

@@ -52,11 +52,16 @@ namespace Tests.Screens
 			UnityPurchasing.GiveReceipt(IAPManager.SUBSCRIPTION_YEAR);
 
 			var menu = Menu();
-			var card = Card(new Kit { Id = 9200, Name = "Rock", Price = 300 });
+			Scene<CoinsController>();
+			Overlay();
+			var card = Card(new Kit { Id = 2, Name = "Night Drive", Price = 500 });
 			Engine.Step();
 			Assert.False(menu.signatureButton.activeSelf || menu.coinsButton.activeSelf);
 			Assert.Equal(0, menu.buttons[0].anchoredPosition.y);
 			Assert.False(card.lockedContainer.activeSelf);
+			card.Select();
+			Assert.False(Alerts.alert.activeSelf);
+			Assert.True(Engine.RunUntil(() => SceneNavigation.CurrentScene == "game"));
 		}
 
 		[Fact]

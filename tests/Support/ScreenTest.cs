@@ -62,6 +62,14 @@ namespace Tests
 			Engine.RunUntil(() => done != null);
 		}
 
+		protected static LoadingController Overlay()
+		{
+			var prefab = Engine.Prefab("loading");
+			prefab.AddComponent<Animator>();
+			Scene<LoadingCanvasController>(null, prefab);
+			return Scene<LoadingController>(l => l.loadingPrefab = prefab);
+		}
+
 		protected static KitCard Card(Kit kit)
 		{
 			return Scene<KitCard>(c => c.kit = kit);
