@@ -103,6 +103,14 @@ public class AlertManager : MonoBehaviour
         Present(Array.Find(preparedAlerts, x => x.name == id), onClose, onClose);
     }
 
+    /// <summary>
+    /// Presents the prepared alert named id with no close action (what a scene's button calls).
+    /// </summary>
+    public void Show(string id)
+    {
+        Show(id, null);
+    }
+
     void Present(GameObject target, Action onTrue, Action onFalse)
     {
         if (shownAlert != null)

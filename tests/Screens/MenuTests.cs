@@ -101,18 +101,18 @@ namespace Tests.Screens
 			Engine.Step();
 			Assert.Equal("CHOOSE", indicator.text.text);
 
-			bool closed = false;
-			Alerts.Show("difficulty", () => closed = true);
+			var open = new GameObject("choose");
+			open.AddComponent<Button>().onClick.AddListener(() => Alerts.Show("difficulty"));
+			Engine.Click(open);
 			Assert.True(prepared.activeSelf);
-			choice.SelectNormal();
-			Assert.Equal("NORMAL", indicator.text.text);
+			choice.SelectEasy();
+			Assert.Equal("EASY", indicator.text.text);
 			Assert.False(prepared.activeSelf);
-			Assert.True(closed);
 
 			Engine.Quit();
 			Engine.Reset(DataPath);
 			App();
-			Assert.Equal(GameDifficulty.Normal, MainManager.Instance.Difficulty);
+			Assert.Equal(GameDifficulty.Easy, MainManager.Instance.Difficulty);
 		}
 
 		[Fact]
