@@ -54,6 +54,24 @@ public class IAPManager : MonoBehaviour, IStoreListener
         storeController = controller;
     }
 
+    public void OnInitializeFailed(InitializationFailureReason error)
+    {
+        Debug.LogWarning("IAP initialization failed: " + error);
+    }
+
+    /// <summary>
+    /// A purchase is completed; the subscription then reads paid from the product's receipt.
+    /// </summary>
+    public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
+    {
+        return PurchaseProcessingResult.Complete;
+    }
+
+    public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
+    {
+        Debug.LogWarning("IAP purchase of " + product.definition.id + " failed: " + reason);
+    }
+
     /// <summary>
     /// The store's product with that id, or null while the store is not ready.
     /// </summary>

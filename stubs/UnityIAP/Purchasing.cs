@@ -36,9 +36,17 @@ namespace UnityEngine.Purchasing
 	public interface IStoreController { ProductCollection products { get; } }
 	public interface IExtensionProvider { }
 
+	public enum InitializationFailureReason { PurchasingUnavailable }
+	public enum PurchaseFailureReason { Unknown }
+	public enum PurchaseProcessingResult { Complete }
+	public class PurchaseEventArgs { }
+
 	public interface IStoreListener
 	{
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+		void OnInitializeFailed(InitializationFailureReason error);
+		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args);
+		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
 	}
 
 	public interface IPurchasingModule { }
