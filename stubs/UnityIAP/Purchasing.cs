@@ -36,8 +36,8 @@ namespace UnityEngine.Purchasing
 	public interface IStoreController { ProductCollection products { get; } }
 	public interface IExtensionProvider { }
 
-	public enum InitializationFailureReason { PurchasingUnavailable }
-	public enum PurchaseFailureReason { Unknown }
+	public enum InitializationFailureReason { }
+	public enum PurchaseFailureReason { }
 	public enum PurchaseProcessingResult { Complete }
 	public class PurchaseEventArgs { }
 
