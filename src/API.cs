@@ -84,7 +84,7 @@ public class API : APIBase
             imageUrl = updateData.path
         });
 
-        var request = UnityWebRequest.Put(url, content);
+        using var request = UnityWebRequest.Put(url, content);
         request.SetRequestHeader("Content-Type", "application/json");
         yield return request.SendWebRequest();
 

@@ -41,7 +41,7 @@ public class APIBase
     /// </summary>
     protected static IEnumerator BaseWWW<T>(string url, APIRequestForm form, Dictionary<string, string> headers, Dictionary<string, List<string>> query, bool useToken, bool keepOnNetworkFailure, Action<T> result = null, Action<APIError> error = null)
     {
-        var request = CreateRequest(url, form, headers, query, useToken);
+        using var request = CreateRequest(url, form, headers, query, useToken);
 
         yield return request.SendWebRequest();
 
@@ -155,7 +155,7 @@ public class APIBase
     /// </summary>
     protected static IEnumerator SendS3File(string url, byte[] bytes, Dictionary<string, string> headers, Action<bool> result, Action<APIError> error)
     {
-        var request = UnityWebRequest.Put(url, bytes);
+        using var request = UnityWebRequest.Put(url, bytes);
         SetHeaders(request, headers);
 
         yield return request.SendWebRequest();

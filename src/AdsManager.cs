@@ -54,7 +54,7 @@ public class AdsManager : MonoBehaviour
     public bool CanShowBanner => true;
 
     public bool IsInterstitialReady => _interstitialReady;
-    public bool IsRewardedReady => MoPubAndroid.HasRewardedVideo(Config.RewardedId);
+    public bool IsRewardedReady => !forceDisableAds && MoPubAndroid.HasRewardedVideo(Config.RewardedId);
 
     public Action onBannerShow;
     public Action onBannerHide;
@@ -146,7 +146,8 @@ public class AdsManager : MonoBehaviour
         CancelInvoke("HideBanner");
 
         Debug.Log("AD: Hide banner.");
-        MoPubAndroid.ShowBanner(Config.BannerId, false);
+        if (!forceDisableAds)
+            MoPubAndroid.ShowBanner(Config.BannerId, false);
 
         onBannerHide?.Invoke();
     }
@@ -331,6 +332,9 @@ public class AdsManager : MonoBehaviour
     private void OnRewardedFailedToPlay(string id, string error)
     {
         Debug.Log($"AD: Rewarded failed to play: {error}");
+        showingRewarded = false;
+        _rewardedCompletion?.Invoke(false);
+        _rewardedCompletion = null;
         PrepareRewarded();
     }
 

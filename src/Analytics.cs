@@ -182,6 +182,7 @@ public static class Analytics
             .AddParam("success", success ? 1: 0)
 
             .AddParam("stars", stars)
+            .AddParam("coins", coins)
             .AddParam("hits", hits)
             .AddParam("continue", continuing ? 1: 0)
             .AddParam("specials", specials)

@@ -13,6 +13,6 @@ public static class DateExtensions
             dateString = dateString.Remove(yearIndex, yearString.Length);
         }
 
-        return dateString.Trim(new char[] { '/' });
+        return dateString.Trim(new char[] { '/', '-', '.' });
     }
 }

@@ -27,7 +27,7 @@ public class FadeOut : MonoBehaviour
         image.DOFade(0, 0.6f).SetEase(Ease.InCubic)
         .OnComplete(() =>
         {
-            Destroy(this);
+            Destroy(gameObject);
         });
     }
 }

@@ -7,7 +7,7 @@ public static class FilesManager
 	// Downloads the kit's asset bundle into kit.AssetBundlePath
 	public static IEnumerator GetKitResources(Kit kit)
 	{
-		UnityWebRequest request = UnityWebRequest.Get($"{APIBase.API_BASE_URL}/kits/{kit.Id}/bundle");
+		using UnityWebRequest request = UnityWebRequest.Get($"{APIBase.API_BASE_URL}/kits/{kit.Id}/bundle");
 		yield return request.SendWebRequest();
 
 		if(request.responseCode != 200)

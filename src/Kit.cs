@@ -433,7 +433,7 @@ public class Kit
 		for(int i = 0; i < coins; i++)
 		{
 			TileData tile = null;
-			int beat = ((int)Mathf.Lerp(minBeat, maxBeat / 2, UnityEngine.Random.value)) * 2;
+			int beat = ((int)Mathf.Lerp(minBeat / 2, maxBeat / 2, UnityEngine.Random.value)) * 2;
 
 			for(int j = 0; tile == null && j < retry; j++)
 			{

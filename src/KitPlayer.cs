@@ -127,7 +127,7 @@ public class KitPlayer : MonoBehaviour
 		{
 			if(isLoading)
 			{
-				CancelLoading();
+				Pause();
 				Play();
 			}
 		});

@@ -153,7 +153,7 @@ public class LoginManager : MonoBehaviour {
                         _facebookLoginCallback = null;
                     }
                 })
-                .SetButtonTrue(LanguageManager.GetTranslatedText("app_generic_yes", null), () => RequestFacebookLogin()).Show();
+                .SetButtonTrue(LanguageManager.GetTranslatedText("app_generic_yes", null), () => RequestFacebookLogin(_facebookLoginCallback)).Show();
         }
     }
 

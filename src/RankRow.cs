@@ -91,6 +91,7 @@ public class RankRow : MonoBehaviour
 
   IEnumerator UpdatePicture()
   {
+    string url = data.imageUrl;
     if (string.IsNullOrEmpty(data.imageUrl))
     {
       yield break;
@@ -100,18 +101,18 @@ public class RankRow : MonoBehaviour
 
     if (texture == null)
     {
-      UnityWebRequest request = UnityWebRequestTexture.GetTexture(data.imageUrl);
+      using UnityWebRequest request = UnityWebRequestTexture.GetTexture(data.imageUrl);
       yield return request.SendWebRequest();
       texture = ((DownloadHandlerTexture)request.downloadHandler).texture;
     }
     
-    if (texture != null)
+    if (texture != null && url == data.imageUrl)
     {
       Rect rect = new Rect(0, 0, texture.width, texture.height);
       Sprite sprite = Sprite.Create(texture, rect, Vector2.one * 0.5f);
       userImage.sprite = sprite;
 
-      WebImageCache.Instance.CacheTexture(texture, data.imageUrl);
+      WebImageCache.Instance.CacheTexture(texture, url);
     }
   }
 }

@@ -45,6 +45,7 @@ public static class Texture2DExtensions
 
         result.SetPixels(pixels);
         result.Apply();
+        Object.Destroy(sampleTexture);
 
         return result;
     }

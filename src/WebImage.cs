@@ -33,7 +33,7 @@ public class WebImage : MonoBehaviour
 
     if (texture == null)
     {
-      UnityWebRequest request = UnityWebRequestTexture.GetTexture(url);
+      using UnityWebRequest request = UnityWebRequestTexture.GetTexture(url);
       yield return request.SendWebRequest();
       texture = ((DownloadHandlerTexture)request.downloadHandler).texture;
     }

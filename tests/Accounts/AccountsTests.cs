@@ -135,13 +135,15 @@ namespace Tests
 		public void FacebookLogin_Cancelled_OffersRetry()
 		{
 			FB.CancelNextLogin = true;
-			LoginManager.Instance.RequestFacebookLogin();
+			bool? ok = null;
+			LoginManager.Instance.RequestFacebookLogin(r => ok = r);
 			Assert.True(Engine.RunUntil(() => Title != null, 5));
 			Assert.Equal(Tr("app_settings_alert_login_title"), Title);
 			Assert.Equal(LoginManager.State.LoggedOut, LoginManager.Instance.LoginState);
 
 			Alerts.ButtonClick(true);
 			Assert.True(Engine.RunUntil(() => LoginManager.Instance.IsLoggedInWithFacebook, 10));
+			Assert.True(ok); // the caller hears of the retry's login
 		}
 
 		[Fact] // Job 5

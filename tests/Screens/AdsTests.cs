@@ -51,6 +51,13 @@ namespace Tests.Screens
 			Assert.True(panel.rewardedButton.interactable);
 			panel.ToggleBanner();
 			Assert.True(MoPubAndroid.BannerShown);
+
+			Object.Destroy(ads.gameObject);
+			Engine.Step();
+			Scene<AdsManager>(a => a.forceDisableAds = true);
+			var own = Scene<AdsManager>(); // a scene's own, while ads are turned off
+			Engine.Step();
+			Assert.True(own == null);
 		}
 
 		[Fact]

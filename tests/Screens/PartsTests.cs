@@ -118,5 +118,13 @@ namespace Tests.Screens
 			Assert.Equal(Vector2.zero, ((RectTransform)container.transform).offsetMax);
 			TouchScreenKeyboard.area = default;
 		}
+
+		[Fact]
+		public void FadeOutLeavesNothingOverTheScreen()
+		{
+			var fade = Scene<FadeOut>().gameObject; // a full-screen image
+			Engine.RunFor(1);
+			Assert.True(fade == null);
+		}
 	}
 }

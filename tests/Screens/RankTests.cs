@@ -98,6 +98,25 @@ namespace Tests.Screens
 		}
 
 		[Fact]
+		public void RowShowsThePictureOfItsLastData()
+		{
+			App();
+			Login(Guid.NewGuid() + "@mail.example");
+			UserData me = null;
+			LoginManager.Instance.StartCoroutine(API.UpdatePicture(new Texture2D(8, 8), ok => LoginManager.Instance.StartCoroutine(API.GetUserData(u => me = u))));
+			Assert.True(Engine.RunUntil(() => me != null, 10));
+			var shown = new Texture2D(4, 4);
+			WebImageCache.Instance.CacheTexture(shown, "https://pads.example/shown.jpg");
+			var row = Scene<RankRow>(r => r.topColors = new[] { Gold });
+
+			row.data = new RankRowItem(new RankItemData { user = new RankItemData.User { name = "Old", imageUrl = me.imageUrl } }, 0);
+			row.data = new RankRowItem(new RankItemData { user = new RankItemData.User { name = "New", imageUrl = "https://pads.example/shown.jpg" } }, 1);
+			Engine.RunFor(1);
+			Assert.Same(shown, row.userImage.sprite.texture);
+			Assert.Same(shown, WebImageCache.Instance.GetCachedTexture("https://pads.example/shown.jpg"));
+		}
+
+		[Fact]
 		public void SeasonPagesMoveAndRelabel()
 		{
 			App();
