@@ -189,14 +189,14 @@ public class API : APIBase
 
         yield return BaseWWW<KitsListData>(url, null, null, data, true, false, (res) =>
         {
-            var orederdKitsData = from x in res.kits
+            var orderedKitsData = from x in res.kits
                                   select new Kit(x) into y
                                   orderby y.Order
                                   select y;
 
             GetKitsData d = new GetKitsData()
             {
-                kits = orederdKitsData.ToArray(),
+                kits = orderedKitsData.ToArray(),
                 timestamp = res.timestamp
             };
 

@@ -12,30 +12,30 @@ public class AnalyticsParameter
     public object Value { get; private set; }
     public AnalyticsParameterType Type { get; private set; }
 
-    public AnalyticsParameter(string eventName, bool value)
+    public AnalyticsParameter(string name, bool value)
     {
-        this.Name = eventName;
+        this.Name = name;
         this.Value = value;
         this.Type = AnalyticsParameterType.Bool;
     }
 
-    public AnalyticsParameter(string eventName, int value)
+    public AnalyticsParameter(string name, int value)
     {
-        this.Name = eventName;
+        this.Name = name;
         this.Value = value;
         this.Type = AnalyticsParameterType.Int;
     }
 
-    public AnalyticsParameter(string eventName, float value)
+    public AnalyticsParameter(string name, float value)
     {
-        this.Name = eventName;
+        this.Name = name;
         this.Value = value;
         this.Type = AnalyticsParameterType.Float;
     }
 
-    public AnalyticsParameter(string eventName, string value)
+    public AnalyticsParameter(string name, string value)
     {
-        this.Name = eventName;
+        this.Name = name;
         this.Value = value;
         this.Type = AnalyticsParameterType.String;
     }

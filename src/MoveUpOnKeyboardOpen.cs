@@ -19,11 +19,11 @@ public class MoveUpOnKeyboardOpen : MonoBehaviour
 
     void Update()
     {
-        InputField focusedIpnut = inputs.FirstOrDefault(x => x.isFocused);
+        InputField focusedInput = inputs.FirstOrDefault(x => x.isFocused);
 
-        if (focusedIpnut != null)
+        if (focusedInput != null)
         {
-            OnKeyboardOpen(focusedIpnut.transform as RectTransform);
+            OnKeyboardOpen(focusedInput.transform as RectTransform);
         }
         else
         {
@@ -77,9 +77,9 @@ public class MoveUpOnKeyboardOpen : MonoBehaviour
         }
         else
         {
-            RectTransform contrainerAsRt = container as RectTransform;
-            contrainerAsRt.offsetMax = Vector2.up * offset;
-            contrainerAsRt.offsetMin = Vector2.up * offset;
+            RectTransform containerAsRt = container as RectTransform;
+            containerAsRt.offsetMax = Vector2.up * offset;
+            containerAsRt.offsetMin = Vector2.up * offset;
         }
     }
 }

@@ -89,13 +89,13 @@ public class RankController : MonoBehaviour
     globalToggle.onValueChanged.AddListener(ToggleDidUpdate);
     friendsToggle.onValueChanged.AddListener(ToggleDidUpdate);
 
-    SetupToogleDifficult();
+    SetupToggleDifficult();
 
     UpdateContent();
     UpdateTabs();
   }
 
-  void SetupToogleDifficult()
+  void SetupToggleDifficult()
   {
     switch (difficulty)
     {

@@ -49,9 +49,9 @@ public class RankRow : MonoBehaviour
     get { return _data; }
   }
 
-  public Color ColorForPosition(int num)
+  public Color ColorForPosition(int position)
   {
-    int index = num - 1;
+    int index = position - 1;
     if (index < topColors.Length)
     {
       return topColors[index];

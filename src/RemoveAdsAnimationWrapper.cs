@@ -8,8 +8,8 @@ public class RemoveAdsAnimationWrapper : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        var aspectRation = (float) Screen.width / (float) Screen.height;
-        bool renderIPad = aspectRation > 0.7f;
+        var aspectRatio = (float) Screen.width / (float) Screen.height;
+        bool renderIPad = aspectRatio > 0.7f;
 
         RegularWrapper.SetActive(!renderIPad);
         IpadWrapper.SetActive(renderIPad);
