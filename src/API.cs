@@ -200,7 +200,7 @@ public class API : APIBase
                 timestamp = res.timestamp
             };
 
-            result((GetKitsData)d);
+            result(d);
         }, error);
     }
 

@@ -200,8 +200,7 @@ public class LoginManager : MonoBehaviour {
         }
         else
         {
-            object value = Enum.Parse(typeof(State), stateValue, true);
-            _state = (State) value;
+            _state = (State) Enum.Parse(typeof(State), stateValue, true);
         }
     }
 

@@ -298,8 +298,6 @@ public class Pad : MonoBehaviour
 
     private void UpdatePrecisionCheckDebug()
     {
-        PadsManager padMgr = PadsManager.Instance;
- 
         if (PassedByPerfectTime)
         {
             if (_checksForPrecision)

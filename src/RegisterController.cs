@@ -39,8 +39,8 @@ public class RegisterController : MonoBehaviour
 			email,
 			password,
 			_picture,
-			new System.Action<RegistrationResult>(OnRegisterSuccess),
-			new System.Action<APIError>(OnRegisterFailed)));
+			OnRegisterSuccess,
+			OnRegisterFailed));
 	}
 
 	/// <summary>

@@ -8,7 +8,7 @@ public class RemoveAdsAnimationWrapper : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        var aspectRatio = (float) Screen.width / (float) Screen.height;
+        var aspectRatio = (float) Screen.width / Screen.height;
         bool renderIPad = aspectRatio > 0.7f;
 
         RegularWrapper.SetActive(!renderIPad);

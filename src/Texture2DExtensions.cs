@@ -13,8 +13,7 @@ public static class Texture2DExtensions
         {
             int x = originX + i % size;
             int y = originY + i / size;
-            Color color = texture.GetPixel(x, y);
-            pixels[i] = color;
+            pixels[i] = texture.GetPixel(x, y);
         }
 
         Texture2D result = new Texture2D(size, size);
@@ -29,7 +28,7 @@ public static class Texture2DExtensions
         Texture2D sampleTexture = texture.AsRect();
         Texture2D result = new Texture2D(size, size);
 
-        float scale = (float) sampleTexture.width / (float) size;
+        float scale = (float) sampleTexture.width / size;
         Color[] pixels = new Color[size * size];
 
         for (int i = 0; i < pixels.Length; i++)

@@ -158,8 +158,7 @@ public class UserPreferences : MonoBehaviour
     /// </summary>
 	public static bool ContainsBool(string key)
     {
-		var res = Instance.data.booleans.Any(x => x.key == key);
-        return res;
+		return Instance.data.booleans.Any(x => x.key == key);
     }
 
     /// <summary>
@@ -167,8 +166,7 @@ public class UserPreferences : MonoBehaviour
     /// </summary>
     public static bool ContainsInt(string key)
     {
-		var res = Instance.data.integers.Any(x => x.key == key);
-        return res;
+		return Instance.data.integers.Any(x => x.key == key);
     }
 
     /// <summary>
@@ -176,8 +174,7 @@ public class UserPreferences : MonoBehaviour
     /// </summary>
     public static bool ContainsFloat(string key)
     {
-		var res = Instance.data.floats.Any(x => x.key == key);
-        return res;
+		return Instance.data.floats.Any(x => x.key == key);
     }
 
     /// <summary>
@@ -185,8 +182,7 @@ public class UserPreferences : MonoBehaviour
     /// </summary>
     public static bool ContainsLong(string key)
     {
-		var res = Instance.data.longs.Any(x => x.key == key);
-        return res;
+		return Instance.data.longs.Any(x => x.key == key);
     }
     
     /// <summary>
@@ -194,8 +190,7 @@ public class UserPreferences : MonoBehaviour
     /// </summary>
     public static bool ContainsString(string key)
     {
-		var res = Instance.data.strings.Any(x => x.key == key);
-        return res;
+		return Instance.data.strings.Any(x => x.key == key);
     }
 
     /// <summary>
