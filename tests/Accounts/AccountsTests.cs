@@ -72,7 +72,7 @@ namespace Tests
 			return path;
 		}
 
-		[Fact] // Job 1
+		[Fact]
 		public void Register_MakesTheAccountUploadsThePictureAndShowsSuccess()
 		{
 			var screen = RegisterScreen(PictureFile(64, 48));
@@ -90,7 +90,7 @@ namespace Tests
 
 		static IEnumerator Wait(AsyncOperation op) { yield return op; }
 
-		[Fact] // Job 2
+		[Fact]
 		public void SelectPicture_ShowsASquare100Sprite()
 		{
 			var screen = RegisterScreen(PictureFile(300, 200));
@@ -100,7 +100,7 @@ namespace Tests
 			Assert.Equal(100, screen.picture.sprite.texture.height);
 		}
 
-		[Fact] // Job 3
+		[Fact]
 		public void EmailLogin_KeepsTokenAndState()
 		{
 			string id = Server.AddAccount("Me", email, "secret");
@@ -116,7 +116,7 @@ namespace Tests
 			Assert.Equal(1, logins);
 		}
 
-		[Fact] // Job 4
+		[Fact]
 		public void FacebookLogin_ConnectsThenLogsOut()
 		{
 			bool? ok = null;
@@ -146,7 +146,7 @@ namespace Tests
 			Assert.True(ok); // the caller hears of the retry's login
 		}
 
-		[Fact] // Job 5
+		[Fact]
 		public void Logout_ClearsTokenStateAndKits()
 		{
 			Server.AddAccount("Me", email, "secret");
@@ -166,7 +166,7 @@ namespace Tests
 			Assert.Empty(KitsDataContainer.Instance.Data.Kits);
 		}
 
-		[Fact] // Job 6
+		[Fact]
 		public void ServerCalls_ReachTheServerAndAreParsed()
 		{
 			string id = Server.AddAccount("Me", email, "secret");
@@ -192,7 +192,7 @@ namespace Tests
 			Assert.Contains(Call<GetKitsData>((r, e) => API.GetKitsList(0, 3, r, e)).kits, x => x.Id == 1 && x.Name == "Warm Up");
 		}
 
-		[Fact] // Job 27
+		[Fact]
 		public void Preferences_AreKeptAcrossRuns_UntilDeleteAll()
 		{
 			UserPreferences.SetInt("coins", 5);

@@ -11,7 +11,7 @@ namespace Tests
 	{
 		static string[] Beats(int from, int count) { return Enumerable.Range(from, count).Select(b => b + ":0:" + b % 4).ToArray(); }
 
-		[Fact] // job 17
+		[Fact]
 		public void PlayingAKit_ScoresThePressesKeepsTheBestAndRanksTheScore()
 		{
 			Server.AddAccount("Drummer", "drummer@pads.example", "secret");
@@ -74,7 +74,7 @@ namespace Tests
 			Assert.DoesNotContain(s.Level.Level.tiles, t => t.isCoin || t.position != 0);
 		}
 
-		[Fact] // job 18
+		[Fact]
 		public void AFullSpecialBarIsAnnounced_AndActivatingItDoublesTheScoreForItsDuration()
 		{
 			var s = GameScene.Build(GameScene.DownloadKit(9180, 0, Beats(3, 24)));
@@ -102,7 +102,7 @@ namespace Tests
 			Assert.Equal(100, s.Level.Score - score);
 		}
 
-		[Fact] // job 19
+		[Fact]
 		public void LosingFocusPausesMusicPadsAndTheSpecialBurn_RegainingItResumes()
 		{
 			var s = GameScene.Build(GameScene.DownloadKit(9190, 0, Beats(3, 16)));
@@ -137,7 +137,7 @@ namespace Tests
 			Assert.True(!s.Level.IsPaused && s.Level.backMusic.isPlaying);
 		}
 
-		[Fact] // job 20
+		[Fact]
 		public void CalibrationSuggestsTheDelayOfTheLastPresses_AndMovingItShiftsTheMusicAndIsKept()
 		{
 			var s = GameScene.Build(GameScene.DownloadKit(9200, 3, Beats(3, 8)), calibrating: true);
@@ -163,7 +163,7 @@ namespace Tests
 			Assert.Equal(-0.4f, s.Level.MusicTime - s.Level.backMusic.time, 4);
 		}
 
-		[Fact] // job 21
+		[Fact]
 		public void AutoPlayHitsEveryPadPerfectly_AndCatchesTheCoins()
 		{
 			var s = GameScene.Build(GameScene.DownloadKit(9210, 3, Beats(3, 12)));
